@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace CS2_Lights
+{
+    public partial class App : Application
+    {
+      
+    }
+}
