@@ -28,6 +28,16 @@ namespace CS2_Lights
             }
         }
 
+        private void bt_HM_Home_Checked(object sender, RoutedEventArgs e)
+        {
+            cc_View.Content = new NVVM.View.HomeView();
+        }
+
+        private void bt_HM_Setup1_Checked(object sender, RoutedEventArgs e)
+        {
+            cc_View.Content = new NVVM.View.Setup1();
+        }
+
         private void bt_exit_Click(object sender, RoutedEventArgs e)
         {
             Process[] cs2LightsExtractProcess = Process.GetProcessesByName("CS2_Lights_Extractor_ToFile");
