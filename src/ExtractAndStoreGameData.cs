@@ -221,6 +221,7 @@ namespace CS2_Lights
                 myNormalizedInputData.ArmorLevel = (byte)cs2RawInputVar.player.state.armor;
                 myNormalizedInputData.TotalKills = (byte)cs2RawInputVar.player.state.round_kills;
                 myNormalizedInputData.HsKills = (byte)cs2RawInputVar.player.state.round_killhs;
+                myNormalizedInputData.RoundNr = (byte)cs2RawInputVar.map.round;
                 myNormalizedInputData.Smoke = (byte)(cs2RawInputVar.player.state.smoked / 2.55f);
                 myNormalizedInputData.Flash = (byte)(cs2RawInputVar.player.state.flashed / 2.55f);
                 myNormalizedInputData.Fire = (byte)(cs2RawInputVar.player.state.burning / 2.55f);
