@@ -4,7 +4,7 @@ namespace CS2_Lights
     {
        public class myStatisitcData
         {
-            public static StatisticData allStatisticData { get; set; }
+            public static StatisticData allStatisticData { get; set; } = new StatisticData();
 
             public static class AvrageAmoCipLoadData
             {
