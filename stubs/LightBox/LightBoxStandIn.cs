@@ -72,10 +72,10 @@ namespace CS2_Lights.Tests
                 }
                 for (int i = 0; i < count; i++) received.Add(chunk[i]);
 
-                // CUT THE FRAMES: FF BB = SEED (8 BYTES), FF CC = PROGRAMMING (18), FF AA = LIVE DATA (15)
+                // CUT THE FRAMES: FF BB = SEED (8 BYTES), FF CC = PROGRAMMING (18)
                 while (received.Count >= 2)
                 {
-                    int length = received[0] != 0xFF ? 0 : received[1] == 0xBB ? 8 : received[1] == 0xCC ? 18 : received[1] == 0xAA ? 15 : 0;
+                    int length = received[0] != 0xFF ? 0 : received[1] == 0xBB ? 8 : received[1] == 0xCC ? 18 : 0;
                     if (length == 0)
                     {
                         received.RemoveAt(0);
@@ -85,7 +85,7 @@ namespace CS2_Lights.Tests
 
                     byte[] frame = received.GetRange(0, length).ToArray();
                     received.RemoveRange(0, length);
-                    lock (Frames) Frames.Add(frame);
+                    Frames.Add(frame);
 
                     if (frame[1] == 0xBB)
                     {
