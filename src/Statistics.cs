@@ -122,7 +122,7 @@ namespace CS2_Lights
             /*{{ KillsPerDead = kills / deaths }}*/
             myStatisitcData.KillsPerDeadData.KillsSum = ExtractAndStoreGameData.cs2RawInputVar.player.match_stats.kills;
             myStatisitcData.KillsPerDeadData.DeadSum = ExtractAndStoreGameData.cs2RawInputVar.player.match_stats.deaths;
-            myStatisitcData.allStatisticData.KillsPerDead = myStatisitcData.KillsPerDeadData.KillsSum / (myStatisitcData.KillsPerDeadData.DeadSum);
+            myStatisitcData.allStatisticData.KillsPerDead = (float)myStatisitcData.KillsPerDeadData.KillsSum / System.Math.Max(1, myStatisitcData.KillsPerDeadData.DeadSum); //no death yet -> kills
         }
 
         static void ComputeEquipValueData()
@@ -159,7 +159,7 @@ namespace CS2_Lights
             myStatisitcData.HeadSotData.KillSum = ExtractAndStoreGameData.cs2RawInputVar.player.state.round_kills;
             myStatisitcData.HeadSotData.HeadShotSum =ExtractAndStoreGameData.cs2RawInputVar.player.state.round_killhs;
 
-            myStatisitcData.allStatisticData.HeadShotAvg = myStatisitcData.HeadSotData.KillSum/ myStatisitcData.HeadSotData.HeadShotSum;
+            myStatisitcData.allStatisticData.HeadShotAvg = myStatisitcData.HeadSotData.KillSum == 0 ? 0 : (float)myStatisitcData.HeadSotData.HeadShotSum / myStatisitcData.HeadSotData.KillSum;
         }
 
         static void ComputeNadesData()

@@ -9,12 +9,12 @@ namespace CS2_Lights.Tests
         public void MatchStatisticsFollowTheGameDataAndStartAgainAfterReset()
         {
             Statistics.ResetStatisticData();
-            GameDataTests.Normalize(GameDataTests.GameState(kills: 4, deaths: 2, equipValue: 1000, armor: 100));
+            GameDataTests.Normalize(GameDataTests.GameState(kills: 3, deaths: 2, equipValue: 1000, armor: 100));
             Statistics.Execute();
 
             Statistics.myStatisitcData.StatisticData statistics = Statistics.GetStatisticData();
-            Assert.Equal(2, statistics.KillsPerDead);
-            Assert.Equal(2, statistics.HeadShotAvg);
+            Assert.Equal(1.5f, statistics.KillsPerDead);
+            Assert.Equal(0.5f, statistics.HeadShotAvg); // 1 HEADSHOT OF 2 ROUND KILLS
             Assert.Equal(1, statistics.EquipValueStat);
             Assert.Equal(1, statistics.ArmorValueStat);
 
@@ -27,6 +27,17 @@ namespace CS2_Lights.Tests
             Statistics.Execute();
             Assert.Equal(1, Statistics.GetStatisticData().EquipValueStat);
             Assert.Equal(1, Statistics.GetStatisticData().ArmorValueStat);
+        }
+
+        [Fact]
+        public void MatchStartWithoutDeathsOrHeadshotsGivesStatistics()
+        {
+            Statistics.ResetStatisticData();
+            GameDataTests.Normalize(GameDataTests.GameState(kills: 2, deaths: 0).Replace("\"round_killhs\": 1", "\"round_killhs\": 0"));
+            Statistics.Execute();
+
+            Assert.Equal(2, Statistics.GetStatisticData().KillsPerDead);
+            Assert.Equal(0, Statistics.GetStatisticData().HeadShotAvg);
         }
     }
 }

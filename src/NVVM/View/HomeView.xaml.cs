@@ -51,8 +51,15 @@ namespace CS2_Lights.NVVM.View
                 lb_Home.Content = "CS 2 Lights box driver is updating\n            Please wait!";
                 bt_Connect.IsEnabled = false;
                 AllowUIToUpdate();
-                uploader.UploadSketch();
-                lb_Home.Content = "All drivers are updated!\n You can connect now!";
+                try
+                {
+                    uploader.UploadSketch();
+                    lb_Home.Content = "All drivers are updated!\n You can connect now!";
+                }
+                catch //port busy or box unplugged -> let the user try again
+                {
+                    lb_Home.Content = "Driver update failed\nPlease try again!";
+                }
                 bt_Connect.IsEnabled = true;
             }
             // CASE CONNECTION FAILD DUE TO OTHER REASONS -> TRY AGAIN

@@ -85,7 +85,7 @@ namespace CS2_Lights.NVVM.View
         {
             //INITIAL HIGH COLOR BUYTTON
             System.Windows.Media.Color resultColor;
-            ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None);
+            if (!ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None)) return; //dialog cancelled -> keep the colour
             myAllStats.high_R = resultColor.R;
             myAllStats.high_G = resultColor.G;
             myAllStats.high_B = resultColor.B;
@@ -99,7 +99,7 @@ namespace CS2_Lights.NVVM.View
         {
             //INITIAL LOW COLOR BUYTTON
             System.Windows.Media.Color resultColor;
-            ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None);
+            if (!ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None)) return; //dialog cancelled -> keep the colour
             myAllStats.low_R = resultColor.R;
             myAllStats.low_G = resultColor.G;
             myAllStats.low_B = resultColor.B;
@@ -195,10 +195,11 @@ namespace CS2_Lights.NVVM.View
             //EVENT FOR PROGRAMMING SEQUENCE
             StartProgrammigSequence?.Invoke(this, programmingDataHex);
             File.WriteAllBytes(AppDomain.CurrentDomain.BaseDirectory + @"\ProgrammingData.txt", bytes_to_send); //save data locally on hard disl 
-            UsbTransmitter.SendProgramming(bytes_to_send); //send data
+            bool noAckReceivedFlag = UsbTransmitter.SendProgramming(bytes_to_send); //send data
 
-            //MARK THE BUTTON WHEN PROGRAMMING DONE
-            bt_Upload.Content = "UPLOADED";
+            //MARK THE BUTTON WHEN PROGRAMMING DONE, ELSE LET THE USER UPLOAD AGAIN
+            bt_Upload.Content = noAckReceivedFlag ? "UPLOAD" : "UPLOADED";
+            bt_Upload.IsEnabled = noAckReceivedFlag;
         }
 
         private void AllowUIToUpdate()
@@ -295,7 +296,7 @@ namespace CS2_Lights.NVVM.View
         {
             //INITIAL OFF COLOR BUYTTON
             System.Windows.Media.Color resultColor;
-            ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None);
+            if (!ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None)) return; //dialog cancelled -> keep the colour
             myAllStats.off_R = resultColor.R;
             myAllStats.off_G = resultColor.G;
             myAllStats.off_B = resultColor.B;
@@ -308,7 +309,7 @@ namespace CS2_Lights.NVVM.View
         {
             //INITIAL IDLE COLOR BUYTTON
             System.Windows.Media.Color resultColor;
-            ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None);
+            if (!ColorPickerWindow.ShowDialog(out resultColor, ColorPickerDialogOptions.None)) return; //dialog cancelled -> keep the colour
             myAllStats.idle_R = resultColor.R;
             myAllStats.idle_G = resultColor.G;
             myAllStats.idle_B = resultColor.B;
