@@ -17,10 +17,7 @@ namespace CS2_Lights
 
         public static int InitUsbConnectionPort()
         {
-            int baudRate;
-
-            baudRate = 9600;
-            mySerialPort.BaudRate = baudRate;
+            mySerialPort.BaudRate = 9600;
             mySerialPort.Parity = Parity.None;
             mySerialPort.Handshake = Handshake.None;
             mySerialPort.ReadTimeout = 300;
@@ -76,11 +73,11 @@ namespace CS2_Lights
         {
             Random myRandomNumGenerator = new Random();
             int intSeed;
-            byte[] intSeedByteArr = new byte[4];
+            byte[] intSeedByteArr;
             uint expectedReult;
             int rotLevel;
 
-            intSeed = (int)myRandomNumGenerator.Next(0, Int32.MaxValue);
+            intSeed = myRandomNumGenerator.Next(0, Int32.MaxValue);
             intSeedByteArr = BitConverter.GetBytes(intSeed);
 
             byteArrSeed[0] = 0xFF;
@@ -97,7 +94,7 @@ namespace CS2_Lights
             expectedReult = (uint)(intSeed & 0x0EDADCEF);
             expectedReult += 7777;
             rotLevel = (int)((expectedReult & 0x0F) + 1);
-            expectedReult = (uint)(expectedReult >> rotLevel);
+            expectedReult = expectedReult >> rotLevel;
 
             expectedReultString = expectedReult.ToString();
         }
@@ -116,7 +113,7 @@ namespace CS2_Lights
                     mySerialPort.Open();
                 }
 
-                mySerialPort.Write(byteArrSeed, 0, 8);
+                mySerialPort.Write(byteArrSeed, 0, byteArrSeed.Length);
 
                 while (retryCntr < 3)
                 {
@@ -151,7 +148,7 @@ namespace CS2_Lights
                     }
                     catch
                     {
-                        mySerialPort.Write(byteArrSeed, 0, 8);
+                        mySerialPort.Write(byteArrSeed, 0, byteArrSeed.Length);
                     }
 
                     retryCntr++;
@@ -168,30 +165,30 @@ namespace CS2_Lights
         public static bool SendProgramming(byte[] inputArray)
         {
             bool noAckReceivedFlag = true;
-            byte[] byteArrSeed = new byte[18];
+            byte[] byteArrProgramming = new byte[18];
             int retryCntr = 0;
             string tempString;
 
-            byteArrSeed[0] = 0xFF;
-            byteArrSeed[1] = 0xCC;
-            byteArrSeed[2] = inputArray[0];
-            byteArrSeed[3] = inputArray[1];
-            byteArrSeed[4] = inputArray[2];
-            byteArrSeed[5] = inputArray[6];
-            byteArrSeed[6] = inputArray[7];
-            byteArrSeed[7] = inputArray[8];
-            byteArrSeed[8] = inputArray[9];
-            byteArrSeed[9] = inputArray[10];
-            byteArrSeed[10] = inputArray[11];
-            byteArrSeed[11] = inputArray[12];
-            byteArrSeed[12] = inputArray[13];
-            byteArrSeed[13] = inputArray[14];
-            byteArrSeed[14] = inputArray[15];
-            byteArrSeed[15] = inputArray[16];
-            byteArrSeed[16] = 0x77;
-            byteArrSeed[17] = 0xFF;
+            byteArrProgramming[0] = 0xFF;
+            byteArrProgramming[1] = 0xCC;
+            byteArrProgramming[2] = inputArray[0];
+            byteArrProgramming[3] = inputArray[1];
+            byteArrProgramming[4] = inputArray[2];
+            byteArrProgramming[5] = inputArray[6];
+            byteArrProgramming[6] = inputArray[7];
+            byteArrProgramming[7] = inputArray[8];
+            byteArrProgramming[8] = inputArray[9];
+            byteArrProgramming[9] = inputArray[10];
+            byteArrProgramming[10] = inputArray[11];
+            byteArrProgramming[11] = inputArray[12];
+            byteArrProgramming[12] = inputArray[13];
+            byteArrProgramming[13] = inputArray[14];
+            byteArrProgramming[14] = inputArray[15];
+            byteArrProgramming[15] = inputArray[16];
+            byteArrProgramming[16] = 0x77;
+            byteArrProgramming[17] = 0xFF;
 
-            mySerialPort.Write(byteArrSeed, 0, 18);
+            mySerialPort.Write(byteArrProgramming, 0, byteArrProgramming.Length);
             while (retryCntr < 10)
             {
                 try
@@ -211,7 +208,7 @@ namespace CS2_Lights
                 {
                     if (1 == (retryCntr % 2))
                     {
-                        mySerialPort.Write(byteArrSeed, 0, 18);
+                        mySerialPort.Write(byteArrProgramming, 0, byteArrProgramming.Length);
                     }
                 }
 
@@ -261,7 +258,7 @@ namespace CS2_Lights
 
             try
             {
-                mySerialPort.Write(AssembledData, 0, 15);
+                mySerialPort.Write(AssembledData, 0, AssembledData.Length);
             }
             catch (Exception)
             {
