@@ -45,7 +45,7 @@ namespace CS2_Lights
 
         public class team_def
         {
-            public int socre      { get; set; }
+            public int score      { get; set; }
             public int consecutive_round_losses  { get; set; }
             public int timeouts_remaining      { get; set; }
             public int matches_won_this_series { get; set; }
@@ -188,7 +188,7 @@ namespace CS2_Lights
                     GetActiveWeapon();
                     if (0 != activeWeapon.ammo_clip_max)
                     {
-                        myNormalizedInputData.AmmoLevel = (byte)(((float)activeWeapon.ammo_clip / (float)activeWeapon.ammo_clip_max) * 100);
+                        myNormalizedInputData.AmmoLevel = (byte)(((float)activeWeapon.ammo_clip / activeWeapon.ammo_clip_max) * 100);
                     }
                     else
                     {
@@ -247,7 +247,7 @@ namespace CS2_Lights
                                                    cs2RawInputVar.player.weapons.weapon_7,
                                                    cs2RawInputVar.player.weapons.weapon_8 };
 
-            for (int weaponID = 0; weaponID < 9; weaponID++)
+            for (int weaponID = 0; weaponID < weapons.Length; weaponID++)
             {
                 if (weapons[weaponID] != null)
                 {
