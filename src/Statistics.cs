@@ -119,7 +119,7 @@ namespace CS2_Lights
 
         static void ComputeKillsPerDeadData()
         {
-            /*{{ KillsPerDead = kills / deaths }}*/
+            /*KillsPerDead = kills / deaths*/
             myStatisitcData.KillsPerDeadData.KillsSum = ExtractAndStoreGameData.cs2RawInputVar.player.match_stats.kills;
             myStatisitcData.KillsPerDeadData.DeadSum = ExtractAndStoreGameData.cs2RawInputVar.player.match_stats.deaths;
             myStatisitcData.allStatisticData.KillsPerDead = (float)myStatisitcData.KillsPerDeadData.KillsSum / System.Math.Max(1, myStatisitcData.KillsPerDeadData.DeadSum); //no death yet -> kills
